@@ -1129,6 +1129,7 @@ namespace AGL_Automata_Maker
                 }
             }
             deserializer.Close();
+            MakeAlphabet();
         }
         #endregion
 

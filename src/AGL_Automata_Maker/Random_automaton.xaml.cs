@@ -41,12 +41,12 @@ namespace AGL_Automata_Maker
             {
                 while (true)
                 {
-                    if (letters.Count > alphabet)
+                    if (letters.Count >= alphabet)
                         break;
                     String phonem = "";
                     while (true)
                     {
-                        if (phonem.Length > len)
+                        if (phonem.Length >= len)
                             break;
                         phonem += chars[rand.Next(0, 25)];
                     }
