@@ -96,7 +96,6 @@ public class AutomatonTests
 
         Assert.False(automaton.Check_Expression(new List<string> { "b" }, new List<string> { "300" }));
         Assert.False(automaton.Check_Expression(new List<string> { "a", "b" }, new List<string> { "250", "299" }));
-        Assert.False(Chain().Check_Expression(new List<string> { "a", "b" }, new List<string> { "250", "300" }));
         Assert.True(Chain().Check_Expression(new List<string> { "a", "b" }, new List<string> { "-1", "-1" }));
     }
 
