@@ -30,9 +30,10 @@ namespace AGL_Automata_Maker
             List<int> total_times_of_phonem = new List<int>();
             List<double> percentages_of_phonems = new List<double>();
             List<int> phonems_per_stimulus = new List<int>();
+            XmlTextReader reader = null;
             try 
             {
-                XmlTextReader reader = new XmlTextReader(path);
+                reader = new XmlTextReader(path);
                 reader.XmlResolver = null;
                 while (reader.Read())
                 {
@@ -153,6 +154,11 @@ namespace AGL_Automata_Maker
             catch
             {
                 return "Unknown error. Check the file for any incosistencies.";
+            }
+            finally
+            {
+                if (reader != null)
+                    reader.Close();
             }
         }
         public static string Statistics_For_Automaton(Automaton automaton)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using System.Threading.Tasks;
 using System.IO;
@@ -497,9 +498,11 @@ namespace AGL_Automata_Maker
         /// <param name="indexes"></param>
         public void Remove_Transition(int[] indexes)
         {
-            for (int i = 0; i < indexes.Length; i++)
+            // From the highest index down, so that each removal leaves the lower indexes in place
+            int[] descending = indexes.OrderByDescending(x => x).ToArray();
+            for (int i = 0; i < descending.Length; i++)
             {
-                transitions.RemoveAt(indexes[i]);
+                transitions.RemoveAt(descending[i]);
             }
             MakeAlphabet();
         }
@@ -638,7 +641,7 @@ namespace AGL_Automata_Maker
             {
                 if (transitions[i].time < 0) hasNegative = true;
                 else if (transitions[i].time > 0) hasPositive = true;
-                if (!(hasNegative ^ hasPositive))
+                if (hasNegative && hasPositive)
                 {
                     log = "Error. Incosistency found in transition times. Some are negative, while some others are positive.";
                     return false;
@@ -651,7 +654,9 @@ namespace AGL_Automata_Maker
             bool Halts = false;
             Parallel.For(0, upper_halting_bound, (i, loopstate) =>
             {
-                List<Transition> walk = RandomWalk(upper_halting_bound);
+                List<Transition> walk;
+                // Random is not thread-safe: one walk at a time draws from it
+                lock (rand) walk = RandomWalk(upper_halting_bound);
                 if (walk.Count > 0)
                 {
                     Halts = true;
@@ -681,12 +686,12 @@ namespace AGL_Automata_Maker
             for (int i = 0; i < phonems.Count; i++)
             {
                 possible_transitions = transitions.FindAll(x => x.letter == phonems[i] && x.time.ToString() == times[i]);
-                // If is the first node in the phonem expression, then it has to be a start state
+                // If is the first node in the phonem expression, then it has to be a start state, and an end state follows it when it is the only node
                 if (i == 0)
                 {
                     for (int j = 0; j < possible_transitions.Count; j++)
                     {
-                        if (!start_states.Exists(x => x == possible_transitions[j].first_state))
+                        if (!start_states.Exists(x => x == possible_transitions[j].first_state) || (phonems.Count == 1 && !end_states.Exists(x => x == possible_transitions[j].second_state)))
                         {
                             possible_transitions.RemoveAt(j);
                             j--;
@@ -772,7 +777,7 @@ namespace AGL_Automata_Maker
         {
             Clear(); // We clear all current data
             timed = false; // the automaton to create is untimed
-            if (alphabet.Count == 0) return; // the alphabet must contain at least one element
+            if (states <= 0 || alphabet.Count == 0) return; // at least one state to draw from, and the alphabet must contain at least one element
             for (int i = 0; i < states; i++)
             {
                 this.states.Add("q" + i);
@@ -1097,38 +1102,44 @@ namespace AGL_Automata_Maker
             XmlTextReader deserializer = new XmlTextReader(path);
             deserializer.XmlResolver = null;
             Clear();
-            while (deserializer.Read())
+            try
             {
-                if (deserializer.Name == "Automaton" && deserializer.NodeType == XmlNodeType.Element)
+                while (deserializer.Read())
                 {
-                    timed = Boolean.Parse(deserializer.GetAttribute("timed"));
-                }
-                if (deserializer.Name == "State" && deserializer.NodeType == XmlNodeType.Element)
-                {
-                    deserializer.Read();
-                    states.Add(deserializer.Value);
-                }
-                if (deserializer.Name == "StartState" && deserializer.NodeType == XmlNodeType.Element)
-                {
-                    deserializer.Read();
-                    start_states.Add(deserializer.Value);
-                }
-                if (deserializer.Name == "EndState" && deserializer.NodeType == XmlNodeType.Element)
-                {
-                    deserializer.Read();
-                    end_states.Add(deserializer.Value);
-                }
-                if (deserializer.Name == "Transition" && deserializer.NodeType == XmlNodeType.Element)
-                {
-                    string firststate = deserializer.GetAttribute("first_state");
-                    string secondstate = deserializer.GetAttribute("second_state");
-                    string timestring = deserializer.GetAttribute("time");
-                    deserializer.Read();
-                    string letter = deserializer.Value;
-                    transitions.Add(new Transition(firststate, secondstate, letter, Double.Parse(timestring)));
+                    if (deserializer.Name == "Automaton" && deserializer.NodeType == XmlNodeType.Element)
+                    {
+                        timed = Boolean.Parse(deserializer.GetAttribute("timed"));
+                    }
+                    if (deserializer.Name == "State" && deserializer.NodeType == XmlNodeType.Element)
+                    {
+                        deserializer.Read();
+                        states.Add(deserializer.Value);
+                    }
+                    if (deserializer.Name == "StartState" && deserializer.NodeType == XmlNodeType.Element)
+                    {
+                        deserializer.Read();
+                        start_states.Add(deserializer.Value);
+                    }
+                    if (deserializer.Name == "EndState" && deserializer.NodeType == XmlNodeType.Element)
+                    {
+                        deserializer.Read();
+                        end_states.Add(deserializer.Value);
+                    }
+                    if (deserializer.Name == "Transition" && deserializer.NodeType == XmlNodeType.Element)
+                    {
+                        string firststate = deserializer.GetAttribute("first_state");
+                        string secondstate = deserializer.GetAttribute("second_state");
+                        string timestring = deserializer.GetAttribute("time");
+                        deserializer.Read();
+                        string letter = deserializer.Value;
+                        transitions.Add(new Transition(firststate, secondstate, letter, Double.Parse(timestring)));
+                    }
                 }
             }
-            deserializer.Close();
+            finally
+            {
+                deserializer.Close();
+            }
             MakeAlphabet();
         }
         #endregion

@@ -182,7 +182,14 @@ namespace AGL_Automata_Maker
 
         private void Save_Click(object sender, RoutedEventArgs e)
         {
-            automaton.Serialize(Choose_File(new System.Windows.Forms.SaveFileDialog(), "Save the automaton", "XML files|*.xml"));
+            try
+            {
+                automaton.Serialize(Choose_File(new System.Windows.Forms.SaveFileDialog(), "Save the automaton", "XML files|*.xml"));
+            }
+            catch
+            {
+                MessageBox.Show("Error! The automaton could not be saved there.", "Error!", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
         }
 
         private void Add_Transition_Click(object sender, RoutedEventArgs e)

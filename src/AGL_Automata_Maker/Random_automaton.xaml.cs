@@ -37,6 +37,17 @@ namespace AGL_Automata_Maker
             List<String> letters = new List<String>();
             int len = rand.Next(int.Parse(minLetters.Text), int.Parse(maxLetters.Text));
             int alphabet = rand.Next(int.Parse(minAlphabet.Text), int.Parse(maxAlphabet.Text));
+            // The phonems that the 25 letters drawn from can make, at the drawn length or, when it varies, at every length it is drawn from
+            int shortest = lettersCheck.IsChecked.Value ? int.Parse(minLetters.Text) : len;
+            int longest = lettersCheck.IsChecked.Value ? Math.Max(shortest, int.Parse(maxLetters.Text) - 1) : len;
+            double possible_phonems = 0;
+            for (int l = shortest; l <= longest; l++)
+                possible_phonems += Math.Pow(25, l);
+            if (alphabet > possible_phonems)
+            {
+                MessageBox.Show("Error! The alphabet is larger than the phonems of that many letters", "Error!", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
             if (lettersCheck.IsChecked.Value == false)
             {
                 while (true)
@@ -97,7 +108,13 @@ namespace AGL_Automata_Maker
 
         private bool Check_For_Errors()
         {
-            if (int.Parse(statesMin.Text) > int.Parse(statesMax.Text))
+            if (new[] { statesMin, statesMax, startMin, startMax, endMin, endMax, transMin, transMax, minAlphabet, maxAlphabet, minLetters, maxLetters }.Any(x => !int.TryParse(x.Text, out _))
+                || (checkTimed.IsChecked.Value && new[] { timeMin, timeMax }.Any(x => !int.TryParse(x.Text, out _))))
+            {
+                MessageBox.Show("Error! Every number must be filled in", "Error!", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
+            }
+            else if (int.Parse(statesMin.Text) > int.Parse(statesMax.Text))
             {
                 MessageBox.Show("Error! Min states are more than max states", "Error!", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return false;

@@ -101,10 +101,17 @@ namespace AGL_Automata_Maker
             for (int i = 0; i < num_stim; i++)
             {
                 int k = 0;
-                while (walk.Count < int.Parse(lengthStimuliMin.Text) || walk.Count > int.Parse(lengthStimuliMax.Text) || k < training_stimulus_bound)
+                // A new walk for each stimulus, until one has the asked length or the bound of tries is reached
+                do
                 {
                     walk = fm.Send_Random_Walk();
                     k++;
+                } while ((walk.Count < int.Parse(lengthStimuliMin.Text) || walk.Count > int.Parse(lengthStimuliMax.Text)) && k < training_stimulus_bound);
+                if (walk.Count < int.Parse(lengthStimuliMin.Text) || walk.Count > int.Parse(lengthStimuliMax.Text))
+                {
+                    newSet.Close();
+                    MessageBox.Show("Error! No walk of the asked length was found in " + training_stimulus_bound + " tries.", "Error!", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
                 }
                 if (timed == true)
                     newSet.Write(Automaton.WalkToXML_Timed_Training(walk, double.Parse(introTimeText.Text), double.Parse(afterTimeText.Text)));
@@ -117,7 +124,12 @@ namespace AGL_Automata_Maker
 
         private bool Check()
         {
-            if (int.Parse(lengthStimuliMin.Text) > int.Parse(lengthStimuliMax.Text))
+            if (new[] { introTimeText, afterTimeText, numStimuliMin, numStimuliMax, lengthStimuliMin, lengthStimuliMax }.Any(x => !int.TryParse(x.Text, out _)))
+            {
+                MessageBox.Show("Error! Every number must be filled in.", "Error!", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
+            }
+            else if (int.Parse(lengthStimuliMin.Text) > int.Parse(lengthStimuliMax.Text))
             {
                 MessageBox.Show("Error! Min length of stimuli can't be larger than max length of stimuli.", "Error!", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return false;

@@ -40,6 +40,11 @@ public class AutomatonTests
         Assert.Empty(automaton.Get_All_Transitions);
         Assert.Empty(automaton.Get_Alphabet);
         Assert.Equal(new[] { "q0", "q2", "q3" }, automaton.Get_All_States);
+
+        automaton = Chain();
+        automaton.Add_Transition("q2", "q0", "c");
+        automaton.Remove_Transition(new[] { 0, 1 });
+        Assert.Equal("q2 -> q0 : c", automaton.Get_Transition(0).ToString());
     }
 
     [Fact]
@@ -58,12 +63,17 @@ public class AutomatonTests
         Assert.True(automaton.Check());
         Assert.False(automaton.timed);
         Assert.All(automaton.Get_All_Transitions, t => Assert.Equal(-1, t.time));
+
+        automaton.Create_Random_and_Check(0, 1, 1, 8, alphabet, 100);
+        Assert.Empty(automaton.Get_All_States);
     }
 
     [Fact]
     public void Check_reports_each_error_in_its_log()
     {
         string log = "";
+        Assert.True(Chain(0, 0).Check(ref log, 100), log);
+
         Automaton automaton = Chain();
         automaton.Remove_Start_State("q0");
         Assert.False(automaton.Check(ref log, 100));
@@ -95,6 +105,7 @@ public class AutomatonTests
         Assert.True(automaton.Check_Expression(walk));
 
         Assert.False(automaton.Check_Expression(new List<string> { "b" }, new List<string> { "300" }));
+        Assert.False(automaton.Check_Expression(new List<string> { "a" }, new List<string> { "250" }));
         Assert.False(automaton.Check_Expression(new List<string> { "a", "b" }, new List<string> { "250", "299" }));
         Assert.True(Chain().Check_Expression(new List<string> { "a", "b" }, new List<string> { "-1", "-1" }));
     }
@@ -120,7 +131,12 @@ public class AutomatonTests
 
         Chain().Serialize(path);
         opened.Deserialize(path);
-        File.Delete(path);
         Assert.False(opened.timed);
+
+        // A file that fails to open is let go of
+        File.WriteAllText(path, "<Automaton timed=\"maybe\">");
+        Assert.Throws<System.FormatException>(() => opened.Deserialize(path));
+        new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        File.Delete(path);
     }
 }

@@ -24,9 +24,12 @@ public class Statistics_automataTests
         Assert.Contains("Total number of phonems: 6\n", statistics);
         Assert.Contains("Minimum phonems: 1\nMaximum phonems: 2\n", statistics);
         Assert.Contains("BADI, total instances: 2", statistics);
+        // The file is let go of, after the statistics and after an error
+        new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 
         File.WriteAllText(path, "<Trial><Stimulus introtime=\"soon\" aftertime=\"0\" training=\"true\"></Stimulus></Trial>");
         Assert.Equal("Unknown error. Check the file for any incosistencies.", Statistics_automata.Statistics_For_Experiment_Set(path));
+        new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         File.Delete(path);
     }
 
