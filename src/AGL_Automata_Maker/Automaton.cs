@@ -393,8 +393,7 @@ namespace AGL_Automata_Maker
         /// <param name="maxTime">Maximal bound of the transition time expressed in ms</param>
         public void Add_Transition(string first_state, string second_state, string letter, double minTime, double maxTime)
         {
-            double temp = minTime + (maxTime - minTime) * rand.NextDouble();
-            string temp_s = ((int)temp).ToString();
+            double time = (int)(minTime + (maxTime - minTime) * rand.NextDouble());
             // Memory optimization control:
             // Adds only the first transition found between two states.
             // Do not allow more that one transition between two states directed to the same state
@@ -407,7 +406,7 @@ namespace AGL_Automata_Maker
             }
 
             // Adding the transition
-            transitions.Add(new Transition(first_state, second_state, letter, double.Parse(temp_s)));
+            transitions.Add(new Transition(first_state, second_state, letter, time));
 
             // Checking states consistency
             if (states.Find(x => x == first_state) == null)
@@ -566,9 +565,8 @@ namespace AGL_Automata_Maker
         /// <returns></returns>
         public bool Check()
         {
-            string s = "";
-            int u = 100;
-            return Check(ref s, u);
+            string log = "";
+            return Check(ref log, 100);
         }
 
         /// <summary>
@@ -819,13 +817,11 @@ namespace AGL_Automata_Maker
         {
             Clear(); // We clear all current data
             timed = true; // the automaton to create is timed
-            int k = 0;
             if (states <= 0 || start_states <= 0 || end_states <= 0 || transitions <= 0 || alphabet.Count == 0) return; // The minimum structure required is done
             
             for (int i = 0; i < states; i++)
             {
-                Add_State("q" + k);
-                k++;
+                Add_State("q" + i);
             }
             int j = 0;
 
@@ -919,14 +915,14 @@ namespace AGL_Automata_Maker
             string current_state;
             if (start_states.Count > 0)
             {
-                current_state = start_states[(int)Math.Round((double)rand.Next(0, start_states.Count))];
+                current_state = start_states[rand.Next(0, start_states.Count)];
             }
             else return walk;      
             while (i < safety_bound)
             {
                 possible_transitions = transitions.FindAll(x => x.first_state == current_state);
                 if (possible_transitions.Count == 0) return new List<Transition>();
-                walk.Add(possible_transitions[(int)Math.Round((double)rand.Next(0, possible_transitions.Count))]);
+                walk.Add(possible_transitions[rand.Next(0, possible_transitions.Count)]);
                 if (end_states.Find(x => x == walk[walk.Count - 1].second_state) != null)
                 {
                     for (int j = 0; j < transitions.Count; j++)
