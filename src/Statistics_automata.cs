@@ -10,7 +10,7 @@ namespace AGL_Automata_Maker
         public static string Statistics_For_Experiment_Set(string path)
         {
             int stimulus_count, train_count, test_count, phonem_count,min_phonems,max_phonems,validation_true_count,validation_false_count;
-            double percentage_of_training, percentage_of_testng,mean_phonem,mean_phonem_per_stimulus;
+            double percentage_of_training, percentage_of_testing,mean_phonem,mean_phonem_per_stimulus;
             int total_time,total_intro,total_after,total_running_time;
             stimulus_count = 0;
             train_count = 0;
@@ -19,7 +19,7 @@ namespace AGL_Automata_Maker
             min_phonems = 0;
             max_phonems = 0;
             percentage_of_training = 0;
-            percentage_of_testng = 0;
+            percentage_of_testing = 0;
             total_time = 0;
             total_after = 0;
             total_intro = 0;
@@ -67,10 +67,10 @@ namespace AGL_Automata_Maker
 
                     }
                 }
-                percentage_of_training = ((double)train_count / (double)stimulus_count) * 100.0;
-                percentage_of_testng = ((double)test_count / (double)stimulus_count) * 100.0;
-                mean_phonem = (double)total_time / (double)phonem_count;
-                mean_phonem_per_stimulus = (double)phonem_count / (double)stimulus_count;
+                percentage_of_training = ((double)train_count / stimulus_count) * 100.0;
+                percentage_of_testing = ((double)test_count / stimulus_count) * 100.0;
+                mean_phonem = (double)total_time / phonem_count;
+                mean_phonem_per_stimulus = (double)phonem_count / stimulus_count;
                 total_running_time = total_time + total_after + total_intro;
                 for(int i=0;i<letters.Count;i++)
                 {
@@ -91,7 +91,7 @@ namespace AGL_Automata_Maker
                 }
                 for(int i=0;i<total_times_of_phonem.Count;i++)
                 {
-                    percentages_of_phonems.Add((double)total_times_of_phonem[i] / (double)letters.Count);
+                    percentages_of_phonems.Add((double)total_times_of_phonem[i] / letters.Count);
                 }
                 min_phonems=phonems_per_stimulus.Min();
                 max_phonems = phonems_per_stimulus.Max();
@@ -110,7 +110,7 @@ namespace AGL_Automata_Maker
                 to_return = to_return + percentage_of_training.ToString() + "%";
                 to_return += "\n";
                 to_return += "Percentage of testing stimuli: ";
-                to_return = to_return + percentage_of_testng.ToString() + "%";
+                to_return = to_return + percentage_of_testing.ToString() + "%";
                 to_return += "\n";
                 to_return += "Number of valid testing stimuli: ";
                 to_return += validation_true_count.ToString();
@@ -122,10 +122,10 @@ namespace AGL_Automata_Maker
                 to_return += phonem_count.ToString();
                 to_return += "\n";
                 to_return += "Total time of phonems: ";
-                to_return += total_time.ToString() + " ms (" + ((double)total_time / 1000.0).ToString() + " sec)";
+                to_return += total_time.ToString() + " ms (" + (total_time / 1000.0).ToString() + " sec)";
                 to_return += "\n";
                 to_return += "Total running time (without messages): ";
-                to_return += total_running_time.ToString() + " ms (" + ((double)total_running_time / 1000.0).ToString() + " sec)";
+                to_return += total_running_time.ToString() + " ms (" + (total_running_time / 1000.0).ToString() + " sec)";
                 to_return += "\n";
                 to_return += "Minimum phonems: ";
                 to_return = to_return + min_phonems.ToString();
