@@ -26,9 +26,9 @@ namespace AGL_Automata_Maker
             int time;
             int.TryParse(time_text.Text, out time);
             if(time>0)
-                fm.AddTransition(new Transition(first_state_text.Text.ToString(), second_state_text.Text.ToString(), letter_text.Text.ToString(),double.Parse(time_text.Text.ToString())));
+                fm.AddTransition(new Transition(first_state_text.Text, second_state_text.Text, letter_text.Text,double.Parse(time_text.Text)));
             else
-                fm.AddTransition(new Transition(first_state_text.Text.ToString(), second_state_text.Text.ToString(), letter_text.Text.ToString()));
+                fm.AddTransition(new Transition(first_state_text.Text, second_state_text.Text, letter_text.Text));
         }
 
         private bool CheckTextBoxes()

@@ -87,18 +87,18 @@ namespace AGL_Automata_Maker
 
     public class BuggyListBox
     {
-        string myString;
+        string text;
         int index;
 
-        public BuggyListBox(String x, int y)
+        public BuggyListBox(String text, int index)
         {
-            myString = x;
-            index = y;
+            this.text = text;
+            this.index = index;
         }
 
         public override string ToString()
         {
-            return myString;
+            return text;
         }
     }
 }

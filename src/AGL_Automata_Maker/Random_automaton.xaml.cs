@@ -50,15 +50,11 @@ namespace AGL_Automata_Maker
             }
             if (lettersCheck.IsChecked.Value == false)
             {
-                while (true)
+                while (letters.Count < alphabet)
                 {
-                    if (letters.Count >= alphabet)
-                        break;
                     String phonem = "";
-                    while (true)
+                    while (phonem.Length < len)
                     {
-                        if (phonem.Length >= len)
-                            break;
                         phonem += chars[rand.Next(0, 25)];
                     }
                     if (letters.Find(x => x == phonem) == null)

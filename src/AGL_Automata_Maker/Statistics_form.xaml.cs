@@ -5,7 +5,7 @@ using System.Windows.Input;
 namespace AGL_Automata_Maker
 {
     /// <summary>
-    /// Interaction logic for Statistics.xaml
+    /// Interaction logic for Statistics_form.xaml
     /// </summary>
     public partial class Statistics : Window
     {

@@ -91,9 +91,8 @@ namespace AGL_Automata_Maker
                 MessageBox.Show("Error! Invalid path.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
-            List<Transition> walk = new List<Transition>();
+            List<Transition> walk;
             int num_stim = rand.Next(int.Parse(numStimuliMin.Text), int.Parse(numStimuliMax.Text));
-            int leg_stim = rand.Next(int.Parse(lengthStimuliMin.Text), int.Parse(lengthStimuliMax.Text));
             newSet.Write("<Trial>");
             newSet.Write("<Message time=\"" + messageTimeText.Text + "\">");
             newSet.Write(messageText.Text);
