@@ -93,6 +93,7 @@ namespace AGL_Automata_Maker
             }
             List<Transition> walk;
             int num_stim = rand.Next(int.Parse(numStimuliMin.Text), int.Parse(numStimuliMax.Text));
+            int min_length = int.Parse(lengthStimuliMin.Text), max_length = int.Parse(lengthStimuliMax.Text);
             newSet.Write("<Trial>");
             newSet.Write("<Message time=\"" + messageTimeText.Text + "\">");
             newSet.Write(messageText.Text);
@@ -105,8 +106,8 @@ namespace AGL_Automata_Maker
                 {
                     walk = fm.Send_Random_Walk();
                     k++;
-                } while ((walk.Count < int.Parse(lengthStimuliMin.Text) || walk.Count > int.Parse(lengthStimuliMax.Text)) && k < training_stimulus_bound);
-                if (walk.Count < int.Parse(lengthStimuliMin.Text) || walk.Count > int.Parse(lengthStimuliMax.Text))
+                } while ((walk.Count < min_length || walk.Count > max_length) && k < training_stimulus_bound);
+                if (walk.Count < min_length || walk.Count > max_length)
                 {
                     newSet.Close();
                     MessageBox.Show("Error! No walk of the asked length was found in " + training_stimulus_bound + " tries.", "Error!", MessageBoxButton.OK, MessageBoxImage.Hand);
